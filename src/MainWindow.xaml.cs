@@ -885,6 +885,7 @@ namespace ImagesConverter
             // The placeholder bitmap is rebuilt on every language change, so its caption matches
             // the current culture.
             noImageAvailble = ConversionTools.GetNoImageAvailbleBitmap(rm.GetString("noImageAvailble", culture));
+            thumbnailImage.Source = noImageAvailble;
 
             ContentControl label = (ContentControl)FindResource("createdDateLabel");
             label.Content = rm.GetString("createdDateLabel", culture);
@@ -928,6 +929,7 @@ namespace ImagesConverter
         private void ClearDetails()
         {
             imageSourceValueLabel.Content = imageSizeValueLabel.Content = imageTakenDateValueLabel.Content = imageNameValueLabel.Content = imageFormatValueLabel.Content = imageWidthValueLabel.Content = imageHeightValueLabel.Content = "none";
+            thumbnailImage.Source = noImageAvailble;
             detailsGroupBox.IsEnabled = false;
         }
 
@@ -958,6 +960,7 @@ namespace ImagesConverter
             image.BeginInit();
             image.StreamSource = stream;
             image.EndInit();
+            thumbnailImage.Source = image;
         }
 
         /// <summary>

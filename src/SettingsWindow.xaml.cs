@@ -50,6 +50,14 @@ namespace ImagesConverter {
             MainWindow.SetApplicationSkin(panel.Tag.ToString());
         }
 
+        private void browseButton_Click(object sender, RoutedEventArgs e) {
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog()) {
+                dialog.SelectedPath = this.defaultOutputFolderTextBox.Text;
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    this.defaultOutputFolderTextBox.Text = dialog.SelectedPath;
+            }
+        }
+
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
             // Cancel, the close box and any close without OK leave DialogResult false or null, so
             // the skin in use before the dialog is restored.
@@ -156,11 +164,11 @@ namespace ImagesConverter {
             //Languages
             string[] languages = Properties.Settings.Default.availableLanguages.Split(';');
             for (int i = 0; i < languages.Length; i++) {
-                // The cut sits after the space, so the culture tag keeps a trailing space, e.g.
-                // "fr-FR strFrench" gives "fr-FR " and "strFrench". The cast to byte wraps if the
+                // The culture tag ends before the space and the name resource starts after it, e.g.
+                // "fr-FR strFrench" gives "fr-FR" and "strFrench". The cast to byte wraps if the
                 // space lies past position 254.
                 byte index = (byte)(languages[i].IndexOf(' ') + 1);
-                AddLanguage(this.languagesListBox, rm, languages[i].Substring(0, (int)index), languages[i].Substring((int)index));
+                AddLanguage(this.languagesListBox, rm, languages[i].Substring(0, (int)index - 1), languages[i].Substring((int)index));
             }
             this.languageLabel.Content = this.languageTabItem.Header + " : ";
 
