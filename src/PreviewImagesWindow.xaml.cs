@@ -203,12 +203,12 @@ namespace ImagesConverter
                 }
                 else
                 {
-                    // RenameImage receives the format, the original file name, a lower-cased
-                    // extension and the 1-based position of the photo in the collection.
+                    // RenameImage receives the format, the original name without its extension, a
+                    // lower-cased extension and the 1-based position of the photo in the collection.
                     convertedNameValueLabel.SetValue(ContentControl.ContentProperty, ConversionTools.RenameImage(
                         _conversionSettings.FileNameFormat,
-                        originalNameValueLabel.Content.ToString(),
-                        "." + (_conversionSettings.ImageType == null ? Path.GetExtension(_imagesCollection[_imageIndex].PhotoPath) : _conversionSettings.ImageType.ToString()).ToLower(),
+                        Path.GetFileNameWithoutExtension(originalNameValueLabel.Content.ToString()),
+                        "." + (_conversionSettings.ImageType == null ? Path.GetExtension(_imagesCollection[_imageIndex].PhotoPath).TrimStart('.') : _conversionSettings.ImageType.ToString()).ToLower(),
                         _imageIndex + 1));
 
                 }
