@@ -48,7 +48,7 @@ namespace ImagesConverter.Properties {
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("en-US englishLanguage")]
+        [global::System.Configuration.DefaultSettingValueAttribute("en-US englishLanguage;fr-FR frenchLanguage")]
         public string availableLanguages {
             get {
                 return ((string)(this["availableLanguages"]));

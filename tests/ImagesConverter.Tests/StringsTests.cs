@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Resources;
+using System.Text.RegularExpressions;
 using ImagesConverter.Properties;
 using Xunit;
 
@@ -12,6 +14,28 @@ namespace ImagesConverter.Tests
     {
         // Built as every window builds it.
         private static readonly ResourceManager rm = new ResourceManager("ImagesConverter.Resources.strings", typeof(ConversionTools).Assembly);
+
+        [Fact]
+        public void CaptionsFollowTheChosenCulture()
+        {
+            Assert.Equal("Convertir", rm.GetString("convertButton", CultureInfo.CreateSpecificCulture("fr-FR")));
+            Assert.Equal("Convert", rm.GetString("convertButton", CultureInfo.CreateSpecificCulture("en-US")));
+        }
+
+        [Fact]
+        public void FrenchHasEveryKeyWithTheSamePlaceholders()
+        {
+            ResourceSet english = rm.GetResourceSet(CultureInfo.InvariantCulture, true, false);
+            ResourceSet french = rm.GetResourceSet(new CultureInfo("fr"), true, false);
+
+            foreach (DictionaryEntry entry in english)
+            {
+                string translated = french.GetString((string)entry.Key);
+                Assert.True(translated != null, (string)entry.Key);
+                Assert.Equal(Regex.Matches((string)entry.Value, @"\{\d\}").Cast<Match>().Select(m => m.Value).OrderBy(v => v),
+                             Regex.Matches(translated, @"\{\d\}").Cast<Match>().Select(m => m.Value).OrderBy(v => v));
+            }
+        }
 
         [Fact]
         public void ListedLanguagesAndThemesCanBeShown()
