@@ -111,10 +111,10 @@ namespace ImagesConverter
                         imageX = imageMargin.Left;
                         break;
                     case eHorizontalAlignment.Center:
-                        // For a centered image, the left margin is subtracted and the right margin
-                        // added. Example: width 800, image width 100, left 10, right 0 gives 400 -
-                        // 50 - 10 + 0 = 340.
-                        imageX = (original.Width / 2) - (imageSize.Width / 2) - imageMargin.Left + imageMargin.Right;
+                        // As for the text, the left margin is added and the right margin
+                        // subtracted. Example: width 800, image width 100, left 10, right 0 gives 400 -
+                        // 50 + 10 - 0 = 360.
+                        imageX = (original.Width / 2) - (imageSize.Width / 2) + imageMargin.Left - imageMargin.Right;
                         break;
                     default:
                         imageX = original.Width - imageMargin.Right - imageSize.Width;

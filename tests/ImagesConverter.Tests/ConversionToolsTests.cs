@@ -85,27 +85,24 @@ namespace ImagesConverter.Tests
             Assert.Equal(new Size(100, 50), ConversionTools.RotateImage(original, 180).Size);
         }
 
-        [Fact]
-        public void WatermarkImageLandsByAlignmentAndMargins()
+        [Theory]
+        [InlineData(eVerticalAlignment.Top, eHorizontalAlignment.Left, 5, 7, 0, 0, 5, 7)]
+        [InlineData(eVerticalAlignment.Bottom, eHorizontalAlignment.Right, 0, 0, 3, 2, 87, 68)]
+        [InlineData(eVerticalAlignment.Center, eHorizontalAlignment.Center, 10, 4, 0, 0, 55, 39)]
+        public void WatermarkImageLandsByAlignmentAndMargins(eVerticalAlignment vertical, eHorizontalAlignment horizontal,
+            int left, int top, int right, int bottom, int x, int y)
         {
-            Bitmap mark = Filled(10, 10, Color.Red);
-            WaterMarkMargin none = new WaterMarkMargin();
+            WaterMarkMargin margin = new WaterMarkMargin { Left = left, Top = top, Right = right, Bottom = bottom };
 
-            Bitmap topLeft = ConversionTools.AddMatermark(Filled(100, 80, Color.White), string.Empty, SystemFonts.DefaultFont, Color.Black,
-                eVerticalAlignment.Top, eHorizontalAlignment.Left, none, new WaterMarkMargin { Left = 5, Top = 7 },
-                mark, eVerticalAlignment.Top, eHorizontalAlignment.Left, new Size(10, 10));
-            Assert.True(IsRed(topLeft.GetPixel(6, 8)));
-            Assert.True(IsRed(topLeft.GetPixel(14, 16)));
-            Assert.False(IsRed(topLeft.GetPixel(3, 5)));
+            Bitmap result = ConversionTools.AddMatermark(Filled(100, 80, Color.White), string.Empty, SystemFonts.DefaultFont, Color.Black,
+                eVerticalAlignment.Top, eHorizontalAlignment.Left, new WaterMarkMargin(), margin,
+                Filled(10, 10, Color.Red), vertical, horizontal, new Size(10, 10));
 
-            // Right and bottom: 100 - 3 - 10 = 87 and 80 - 2 - 10 = 68.
-            Bitmap bottomRight = ConversionTools.AddMatermark(Filled(100, 80, Color.White), string.Empty, SystemFonts.DefaultFont, Color.Black,
-                eVerticalAlignment.Top, eHorizontalAlignment.Left, none, new WaterMarkMargin { Right = 3, Bottom = 2 },
-                mark, eVerticalAlignment.Bottom, eHorizontalAlignment.Right, new Size(10, 10));
-            Assert.True(IsRed(bottomRight.GetPixel(88, 69)));
-            Assert.True(IsRed(bottomRight.GetPixel(96, 77)));
-            Assert.False(IsRed(bottomRight.GetPixel(98, 78)));
-            Assert.False(IsRed(bottomRight.GetPixel(85, 66)));
+            // The 10x10 mark covers x to x + 9 and y to y + 9.
+            Assert.True(IsRed(result.GetPixel(x + 1, y + 1)));
+            Assert.True(IsRed(result.GetPixel(x + 8, y + 8)));
+            Assert.False(IsRed(result.GetPixel(x - 2, y - 2)));
+            Assert.False(IsRed(result.GetPixel(x + 11, y + 11)));
         }
 
         private static bool HasDarkPixel(Bitmap bitmap, Rectangle area)
