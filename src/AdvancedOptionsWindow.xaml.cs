@@ -98,7 +98,7 @@ namespace ImagesConverter
                 }
                 catch (Exception)
                 {
-                    MessageBox.Show(String.Format(rm.GetString("addfilerror", culture), Path.GetFileName(dialog.FileName)), rm.GetString("error", culture), MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(String.Format(rm.GetString("watermarkImageError", culture), Path.GetFileName(dialog.FileName)), rm.GetString("error", culture), MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }
