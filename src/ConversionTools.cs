@@ -93,8 +93,8 @@ namespace ImagesConverter
                 }
 
                 //Draw the text
-                grap.DrawString(watermarkText, font,
-                                    new SolidBrush(color),
+                using (SolidBrush brush = new SolidBrush(color))
+                    grap.DrawString(watermarkText, font, brush,
                                     new System.Drawing.RectangleF(new PointF(x, y), stringSize));
             }
 
@@ -226,6 +226,7 @@ namespace ImagesConverter
 
             //dispose the Graphics object
             g.Dispose();
+            attributes.Dispose();
             // The output is a new bitmap of the same size, and the original is not changed.
             return bmp;
 
@@ -259,6 +260,7 @@ namespace ImagesConverter
 
             //save the image using the selected settings
             bitmap.Save(destinationPath, encoder, encoderParameters);
+            encoderParameters.Dispose();
         }
 
         /// <summary>
@@ -294,11 +296,15 @@ namespace ImagesConverter
                     mtrx.Translate(bmp.Width, 0, MatrixOrder.Append);
                 }
 
-                g.Transform = mtrx;
-                g.DrawImage(orgBit, 0, 0);
+                // With neither flag set there is no matrix, and the image is copied as it is.
+                if (mtrx != null)
+                    g.Transform = mtrx;
+                // The size is given in pixels, so a source whose resolution is not the new
+                // bitmap's is not drawn larger or smaller.
+                g.DrawImage(orgBit, 0, 0, orgBit.Width, orgBit.Height);
                 // The matrix is disposed after drawing, while the using block disposes the
                 // Graphics and keeps bmp alive for the caller.
-                mtrx.Dispose();
+                mtrx?.Dispose();
             }
             return bmp;
         }
@@ -328,6 +334,7 @@ namespace ImagesConverter
                 // The same matrix is applied to all four corners there, so the destination is
                 // exactly large enough for the rotated image.
                 Rectangle rct = BoundingBox(bmpSrc, mtxSrc);
+                mtxSrc.Dispose();
                 Bitmap bmpDest = new Bitmap(rct.Width, rct.Height);
                 using (Graphics grp = Graphics.FromImage(bmpDest))
                 {
@@ -338,8 +345,9 @@ namespace ImagesConverter
                     mtxOffset.Translate(bmpDest.Width / 2, bmpDest.Height / 2, MatrixOrder.Append);
                     grp.Transform = mtxOffset;
                     grp.DrawImage(bmpSrc, pts);
-                    // The bitmap is returned from inside both using blocks, so only the Graphics
-                    // and the path are disposed.
+                    mtxOffset.Dispose();
+                    // The bitmap is returned from inside both using blocks, which dispose the
+                    // Graphics and the path but not the bitmap.
                     return bmpDest;
                 }
             }
@@ -364,13 +372,15 @@ namespace ImagesConverter
             Point[] points = new Point[] { topLeft, topRight, bottomRight, bottomLeft };
             // The four corners are joined with line segments, so the transformed path bounds cover
             // every rotated corner.
-            GraphicsPath gracePath = new GraphicsPath(points,
+            using (GraphicsPath gracePath = new GraphicsPath(points,
                                                       new byte[] {(byte) PathPointType.Start,
                                                                    (byte) PathPointType.Line,
                                                                    (byte) PathPointType.Line,
-                                                                   (byte) PathPointType.Line});
-            gracePath.Transform(matrix);
-            return Rectangle.Round(gracePath.GetBounds());
+                                                                   (byte) PathPointType.Line}))
+            {
+                gracePath.Transform(matrix);
+                return Rectangle.Round(gracePath.GetBounds());
+            }
         }
 
         /// <summary>
@@ -386,15 +396,28 @@ namespace ImagesConverter
             // its size. This keeps the right and bottom border lines inside the 200-pixel bitmap.
             Rectangle rec = new Rectangle(0, 0, 199, 199);
             g.FillRectangle(Brushes.White, rec);
-            g.DrawRectangle(new Pen(Brushes.Gray, 1), rec);
+            Pen pen = new Pen(Brushes.Gray, 1);
+            g.DrawRectangle(pen, rec);
             StringFormat sf = new StringFormat();
             sf.Alignment = StringAlignment.Center;
             sf.LineAlignment = StringAlignment.Center;
-            g.DrawString(msg, new Font("Tahoma", 20), Brushes.Gray, rec, sf);
+            Font font = new Font("Tahoma", 20);
+            g.DrawString(msg, font, Brushes.Gray, rec, sf);
+            font.Dispose();
+            sf.Dispose();
+            pen.Dispose();
+            g.Dispose();
             // The GDI+ bitmap goes to WPF through an HBITMAP handle, with no source rectangle and
-            // default size options.
-            return Imaging.CreateBitmapSourceFromHBitmap(img.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            // default size options. WPF copies the pixels, so the handle is deleted afterwards.
+            IntPtr hBitmap = img.GetHbitmap();
+            BitmapSource source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
+            img.Dispose();
+            return source;
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Gets the decoded image sizes with consideration to new hight and width factors
@@ -408,17 +431,16 @@ namespace ImagesConverter
             if (originalWidth > originalHeight)
             {
                 // The shorter side over the longer side gives the ratio. Example: 400x300 with
-                // newWidth 200 gives scale 0.75, width round(150) = 150, and height round(112.5) =
-                // 112 under Math.Round's round-half-to-even.
+                // newWidth 200 gives scale 0.75, width 200 and height round(150) = 150.
                 scalePercent = (float)originalHeight / (float)originalWidth;
-                originalWidth = (int)Math.Round(newWidth * scalePercent);
+                originalWidth = newWidth;
                 originalHeight = (int)Math.Round(originalWidth * scalePercent);
             }
             else
             {
                 // Square images take this branch with scale 1, so both sides become newHeight.
                 scalePercent = ((float)originalWidth / (float)originalHeight);
-                originalHeight = (int)Math.Round(newHeight * scalePercent);
+                originalHeight = newHeight;
                 originalWidth = (int)Math.Round(originalHeight * scalePercent);
             }
         }
@@ -456,6 +478,7 @@ namespace ImagesConverter
         {
             // The image is resized only when it exceeds both limits. If it is larger in just one
             // dimension, it is saved at its current size.
+            Bitmap original = image;
             if (image.Height > height && image.Width > width)
             {
                 int orgHeight = image.Height;
@@ -463,9 +486,12 @@ namespace ImagesConverter
                 GetDecodeSize(ref orgHeight, ref orgWidth, height, width);
                 image = ResizeImage(image, new Size(orgWidth, orgHeight));
             }
-            // Whether or not it was resized, the bitmap is written to imagePath, and the same path
-            // is returned to the caller.
-            image.Save(imagePath);
+            // Whether or not it was resized, the bitmap is written to imagePath in the format of
+            // the bitmap passed in, and the same path is returned to the caller. The resized copy
+            // is disposed; the caller's bitmap is left to the caller.
+            image.Save(imagePath, original.RawFormat);
+            if (image != original)
+                image.Dispose();
             return imagePath;
         }
 
@@ -488,7 +514,7 @@ namespace ImagesConverter
             {
                 // Only the first property with this id is used, and its bytes are decoded as
                 // ASCII. The string "none" is returned when the image has no such property.
-                if (item.Id == 0x0132)
+                if (item.Id == 0x9003)
                 {
                     return GetDate(new ASCIIEncoding().GetString(item.Value));
                 }

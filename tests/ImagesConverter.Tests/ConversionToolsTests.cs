@@ -64,6 +64,7 @@ namespace ImagesConverter.Tests
         [InlineData(true, false, 89, 20)]
         [InlineData(false, true, 10, 59)]
         [InlineData(true, true, 89, 59)]
+        [InlineData(false, false, 10, 20)]
         public void FlipImageMovesAMarkedPixel(bool horizontally, bool vertically, int x, int y)
         {
             Bitmap original = Filled(100, 80, Color.White);
@@ -72,7 +73,7 @@ namespace ImagesConverter.Tests
             Bitmap flipped = ConversionTools.FlipImage(original, horizontally, vertically);
 
             Assert.True(IsRed(flipped.GetPixel(x, y)));
-            Assert.False(IsRed(flipped.GetPixel(10, 20)));
+            Assert.Equal(x == 10 && y == 20, IsRed(flipped.GetPixel(10, 20)));
         }
 
         [Fact]
@@ -167,6 +168,7 @@ namespace ImagesConverter.Tests
 
             Assert.InRange(newWidth, 1, 200);
             Assert.InRange(newHeight, 1, 200);
+            Assert.Equal(200, System.Math.Max(newWidth, newHeight));
             Assert.Equal(width > height, newWidth > newHeight);
             Assert.InRange((double)newWidth / newHeight, (double)width / height * 0.95, (double)width / height * 1.05);
         }
@@ -177,13 +179,20 @@ namespace ImagesConverter.Tests
             string wide = Path.GetTempFileName();
             string large = Path.GetTempFileName();
 
+            MemoryStream jpeg = new MemoryStream();
+            new Bitmap(600, 450).Save(jpeg, ImageFormat.Jpeg);
+
             ConversionTools.CreateNewImage(new Bitmap(500, 100), wide, 300, 300);
-            ConversionTools.CreateNewImage(new Bitmap(600, 450), large, 300, 300);
+            ConversionTools.CreateNewImage(new Bitmap(jpeg), large, 300, 300);
 
             using (Image image = Image.FromFile(wide))
                 Assert.Equal(new Size(500, 100), image.Size);
+            // The resized copy keeps the JPEG format of the bitmap it was made from.
             using (Image image = Image.FromFile(large))
-                Assert.True(image.Width <= 300 && image.Height <= 300 && image.Width > image.Height);
+            {
+                Assert.Equal(new Size(300, 225), image.Size);
+                Assert.Equal(ImageFormat.Jpeg.Guid, image.RawFormat.Guid);
+            }
             File.Delete(wide);
             File.Delete(large);
         }
@@ -209,8 +218,10 @@ namespace ImagesConverter.Tests
             MemoryStream stream = new MemoryStream();
             new Bitmap(40, 30).Save(stream, ImageFormat.Jpeg);
             byte[] jpeg = stream.ToArray();
-            // An Exif APP1 segment with one IFD entry: tag 0x0132, ASCII, 20 bytes at offset 26.
-            byte[] tiff = new byte[] { 0x49, 0x49, 0x2A, 0, 8, 0, 0, 0, 1, 0, 0x32, 0x01, 2, 0, 20, 0, 0, 0, 26, 0, 0, 0, 0, 0, 0, 0 }
+            // An Exif APP1 segment: IFD0 points to an Exif IFD at offset 26 whose one entry is the
+            // original date, tag 0x9003, ASCII, 20 bytes at offset 44.
+            byte[] tiff = new byte[] { 0x49, 0x49, 0x2A, 0, 8, 0, 0, 0, 1, 0, 0x69, 0x87, 4, 0, 1, 0, 0, 0, 26, 0, 0, 0, 0, 0, 0, 0,
+                                       1, 0, 0x03, 0x90, 2, 0, 20, 0, 0, 0, 44, 0, 0, 0, 0, 0, 0, 0 }
                 .Concat(Encoding.ASCII.GetBytes("2020:01:02 03:04:05\0")).ToArray();
             byte[] payload = Encoding.ASCII.GetBytes("Exif\0\0").Concat(tiff).ToArray();
             byte[] app1 = new byte[] { 0xFF, 0xE1, 0, (byte)(payload.Length + 2) }.Concat(payload).ToArray();
