@@ -35,6 +35,10 @@ namespace ImagesConverter
         /// caller shows.
         /// </summary>
         private ObservableCollection<Photo> _imagesCollection;
+        /// <summary>
+        /// The images of the batch that were saved; only their source files are deleted.
+        /// </summary>
+        private Collection<Photo> _convertedImages = new Collection<Photo>();
         private string destinationFolder;
         private CultureInfo culture;
         /// <summary>
@@ -52,13 +56,20 @@ namespace ImagesConverter
             _imagesCollection = ic;
             folderPathTextBox.Focus();
             // With no saved default, the output goes to an "Exported images" folder next to the
-            // executable, and that folder is created right away.
+            // executable, and that folder is created right away. A folder that cannot be made now
+            // is made, or its error shown, when the conversion starts.
             if (Settings.Default.defaultOutpuFolder == string.Empty)
                 folderPathTextBox.Text = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Exported images";
             else
                 folderPathTextBox.Text = Settings.Default.defaultOutpuFolder;
 
-            Directory.CreateDirectory(folderPathTextBox.Text);
+            try
+            {
+                Directory.CreateDirectory(folderPathTextBox.Text);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void browseButton_Click(object sender, RoutedEventArgs e)
@@ -85,8 +96,16 @@ namespace ImagesConverter
             if (opendirectoryButton.Visibility == System.Windows.Visibility.Hidden)
             {
                 destinationFolder = folderPathTextBox.Text;
-                if (!Directory.Exists(destinationFolder))
-                    Directory.CreateDirectory(destinationFolder);
+                try
+                {
+                    if (!Directory.Exists(destinationFolder))
+                        Directory.CreateDirectory(destinationFolder);
+                }
+                catch (Exception err)
+                {
+                    MessageBox.Show(err.Message);
+                    return;
+                }
 
                 if (Settings.Default.minimiseAppWhileConverting)
                     Owner.WindowState = WindowState = WindowState.Minimized;
@@ -107,14 +126,17 @@ namespace ImagesConverter
         #region Helpers
         /// <summary>
         /// Stops at the first file that fails to delete, so later files are kept and only one
-        /// message is shown.
+        /// message is shown. Each deleted file leaves the images list.
         /// </summary>
         private void DeleteAllSourceFiles(Collection<Photo> ic)
         {
             try
             {
                 for (int i = 0; i < ic.Count; i++)
+                {
                     File.Delete(ic[i].PhotoPath);
+                    _imagesCollection.Remove(ic[i]);
+                }
             }
             catch (Exception err)
             {
@@ -171,15 +193,15 @@ namespace ImagesConverter
             // partway through leaves both as they are.
             if (opendirectoryButton.Visibility == Visibility.Visible)   //Convertion process finished
             {
+                // Only the images that were converted lose their source files, and those leave the
+                // list; a cancel or a skipped image keeps the rest.
                 if (Settings.Default.deleteSourceFilesAfterConvertion)
-                    DeleteAllSourceFiles(_imagesCollection);
+                    DeleteAllSourceFiles(_convertedImages);
 
                 if (Settings.Default.closeAppAfterConvertion)
                     Application.Current.Shutdown();
 
-                // Once the source files are deleted the list would point to missing files, so it
-                // is cleared as well.
-                if (Settings.Default.clearImagesListAfterConverting || Settings.Default.deleteSourceFilesAfterConvertion)
+                if (Settings.Default.clearImagesListAfterConverting)
                     _imagesCollection.Clear();
 
                 Owner.TaskbarItemInfo.ProgressState = TaskbarItemProgressState.None;
@@ -216,12 +238,13 @@ namespace ImagesConverter
                 {
                     if (conversionCanceled == false)
                     {
+                        // The queued callback takes its own copy of the number, as the loop moves
+                        // on before it runs.
+                        int imageNumber = i + 1;
                         this.Dispatcher.BeginInvoke(DispatcherPriority.Background,
                             (SendOrPostCallback)delegate(object _lock)
                             {
-                                // i is shared by this queued callback and the loop, so the label
-                                // can show a later count than the image actually being converted.
-                                convertionProgressLabel.SetValue(Label.ContentProperty, string.Format(rm.GetString("convertionProgressLabel2", culture), i + 1, _imagesCollection.Count));
+                                convertionProgressLabel.SetValue(Label.ContentProperty, string.Format(rm.GetString("convertionProgressLabel2", culture), imageNumber, _imagesCollection.Count));
                             }, null);
                         // ConvertImage catches its own errors, so one bad file does not end the
                         // loop; only the Cancel choice in its dialog does.
@@ -240,13 +263,15 @@ namespace ImagesConverter
 
         private void ConvertImage(string sourcePath, int imageIndex)
         {
+            MemoryStream ms = null;
+            Bitmap bitmap = null;
             try
             {
                 // The file is read fully into memory so the source is not held open and the same
                 // bytes can also feed the preview.
                 byte[] bytes = File.ReadAllBytes(sourcePath);
-                MemoryStream ms = new MemoryStream(bytes);
-                Bitmap bitmap = new Bitmap(ms);
+                ms = new MemoryStream(bytes);
+                bitmap = new Bitmap(ms);
 
                 int previewHeight = bitmap.Height;
                 int previewWidth = bitmap.Width;
@@ -330,6 +355,7 @@ namespace ImagesConverter
                     else
                         ConversionTools.SaveImageWithJpegSetting(bitmap, destinationPath, _conversionSettings.JpegSettings);
                 }
+                _convertedImages.Add(_imagesCollection[imageIndex - 1]);
 
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object _lock)
                 {
@@ -353,6 +379,8 @@ namespace ImagesConverter
             }
             catch (Exception)
             {
+                ms?.Dispose();
+                bitmap?.Dispose();
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object _lock)
                  {
                      allFilesProgressBar.SetValue(ProgressBar.ForegroundProperty, System.Windows.Media.Brushes.Red);
