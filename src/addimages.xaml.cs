@@ -140,17 +140,19 @@ namespace ImagesConverter
                         // ReportProgress sends 0, 25, 50, 75 and the completed handler brings the
                         // bar to the end.
                         var percent = (100.0F / _fileNames.Length);
+                        // The queued callbacks take their own copy of the index, as the loop moves
+                        // on before they run.
+                        int index = i;
 
                         Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate
                         {
-                            // The lambda captures the loop variable i, so when the dispatcher runs
-                            // it the title may already show a later file number.
-                            Title = string.Format(titleTextFormat, i + 1, _fileNames.Length);
+                            Title = string.Format(titleTextFormat, index + 1, _fileNames.Length);
                         }), null);
 
+                        Bitmap original = null;
                         try
                         {
-                            Bitmap original = new Bitmap(_fileNames[i]);
+                            original = new Bitmap(_fileNames[i]);
 
                             FileInfo info = new FileInfo(_fileNames[i]);
                             Photo image = new Photo
@@ -172,6 +174,8 @@ namespace ImagesConverter
                             Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate
                             {
                                 var localPath = ConversionTools.CreateNewImage(original, image.ThumbnailPhotoPath, 300, 300);
+                                // Releases the source file, which the bitmap holds open.
+                                original.Dispose();
                                 var imageInByte = System.IO.File.ReadAllBytes(localPath);
                                 BitmapImage finalizedBitmap = new BitmapImage();
                                 finalizedBitmap.BeginInit();
@@ -185,6 +189,7 @@ namespace ImagesConverter
                         }
                         catch (Exception)
                         {
+                            original?.Dispose();
                             Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate
                             {
                                 workProgressBar.SetValue(ProgressBar.ForegroundProperty, System.Windows.Media.Brushes.Red);
@@ -214,9 +219,9 @@ namespace ImagesConverter
                         Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate
                         {
                             Duration duration = new Duration(TimeSpan.FromMilliseconds(50));
-                            // The animation runs to i, not i + 1, so the bar trails one step
+                            // The animation runs to index, not index + 1, so the bar trails one step
                             // behind until the completed handler takes it to Maximum.
-                            DoubleAnimation customAnimationDouble = new DoubleAnimation(i, duration);
+                            DoubleAnimation customAnimationDouble = new DoubleAnimation(index, duration);
                             workProgressBar.BeginAnimation(ProgressBar.ValueProperty, customAnimationDouble);
                         }), null);
 
