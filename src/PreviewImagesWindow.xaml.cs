@@ -121,7 +121,7 @@ namespace ImagesConverter
         /// </summary>
         void SetImages(bool b)
         {
-            // Both buttons stay disabled until the second dispatcher callback of
+            // Both buttons stay disabled until the last dispatcher callback of
             // UpdateImageControls re-enables them, so only one load is in flight at a time.
             nextImageButton.IsEnabled = false;
             previousImageButton.IsEnabled = false;
@@ -158,87 +158,101 @@ namespace ImagesConverter
         /// </summary>
         void UpdateImageControls()
         {
-            // The original side shows the photo's thumbnail file, while the converted side is
-            // built from the full PhotoPath.
-            byte[] data = File.ReadAllBytes(_imagesCollection[_imageIndex].ThumbnailPhotoPath);
-            this.originalMemeoryStream = new MemoryStream(data);
-            int convertedHeight = 0;
-            int convertedlWidth = 0;
-            // Writes the converted photo to _tmpImagePath and returns its height and width as they
-            // were after resizing.
-            this.ConvertImage(this._imagesCollection[_imageIndex].PhotoPath, ref convertedHeight, ref convertedlWidth);
-
-            string filename = tmpFolderPath + "converted";
-            byte[] convertedPreviewImageBytes = File.ReadAllBytes(_tmpImagePath);
-
-            this.convertedMemoryStream = new MemoryStream(convertedPreviewImageBytes);
-            // The full converted image is passed with 300, 300 into "converted", which is then
-            // read back as the displayed preview. The first stream is disposed once that file
-            // exists.
-            ConversionTools.CreateNewImage(new Bitmap(convertedMemoryStream),
-                    filename, 300, 300);
-            convertedMemoryStream.Dispose();
-
-            convertedPreviewImageBytes = File.ReadAllBytes(filename);
-            convertedMemoryStream = new MemoryStream(convertedPreviewImageBytes);
-
-
-            // Both callbacks are queued at Background priority and read _imageIndex when they run
-            // on the UI thread. The first one fills the size and name labels.
-            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.SendOrPostCallback(delegate
+            // A photo or thumbnail that is missing, locked or cannot be read shows its error and
+            // gives the buttons back, instead of ending the program from this thread.
+            try
             {
-                originalHeightValueLabel.SetValue(ContentControl.ContentProperty, _imagesCollection[_imageIndex].PhotoHeight);
-                originallWidthValueLabel.SetValue(ContentControl.ContentProperty, _imagesCollection[_imageIndex].PhotoWidth);
-                convertedlHeightValueLabel.SetValue(ContentControl.ContentProperty, convertedHeight);
-                convertedlWidthValueLabel.SetValue(ContentControl.ContentProperty, convertedlWidth);
-                originalNameValueLabel.SetValue(ContentControl.ContentProperty, Path.GetFileName(_imagesCollection[_imageIndex].PhotoPath));
-                // With no file-name format, the converted name is the original base name plus the
-                // lower-cased target type, or the original extension when no type is set. For
-                // example, "IMG_1.JPG" with ImageType Png gives "IMG_1.png", and with no type it
-                // gives "IMG_1.jpg".
-                if (_conversionSettings.FileNameFormat == string.Empty)
+                // The original side shows the photo's thumbnail file, while the converted side is
+                // built from the full PhotoPath.
+                byte[] data = File.ReadAllBytes(_imagesCollection[_imageIndex].ThumbnailPhotoPath);
+                this.originalMemeoryStream = new MemoryStream(data);
+                int convertedHeight = 0;
+                int convertedlWidth = 0;
+                // Writes the converted photo to _tmpImagePath and returns its height and width as they
+                // were after resizing.
+                this.ConvertImage(this._imagesCollection[_imageIndex].PhotoPath, ref convertedHeight, ref convertedlWidth);
+
+                string filename = tmpFolderPath + "converted";
+                byte[] convertedPreviewImageBytes = File.ReadAllBytes(_tmpImagePath);
+
+                this.convertedMemoryStream = new MemoryStream(convertedPreviewImageBytes);
+                // The full converted image is passed with 300, 300 into "converted", which is then
+                // read back as the displayed preview. The first stream is disposed once that file
+                // exists.
+                using (Bitmap convertedBitmap = new Bitmap(convertedMemoryStream))
+                    ConversionTools.CreateNewImage(convertedBitmap, filename, 300, 300);
+                convertedMemoryStream.Dispose();
+
+                convertedPreviewImageBytes = File.ReadAllBytes(filename);
+                convertedMemoryStream = new MemoryStream(convertedPreviewImageBytes);
+
+
+                // Both callbacks are queued at Background priority and read _imageIndex when they run
+                // on the UI thread. The first one fills the size and name labels.
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.SendOrPostCallback(delegate
                 {
-                    convertedNameValueLabel.SetValue(ContentControl.ContentProperty, string.Format("{0}.{1}", Path.GetFileNameWithoutExtension(originalNameValueLabel.Content.ToString()),
-                        (_conversionSettings.ImageType == null ? Path.GetExtension(_imagesCollection[_imageIndex].PhotoPath).TrimStart('.') : _conversionSettings.ImageType.ToString()).ToLower()));
-                }
-                else
+                    originalHeightValueLabel.SetValue(ContentControl.ContentProperty, _imagesCollection[_imageIndex].PhotoHeight);
+                    originallWidthValueLabel.SetValue(ContentControl.ContentProperty, _imagesCollection[_imageIndex].PhotoWidth);
+                    convertedlHeightValueLabel.SetValue(ContentControl.ContentProperty, convertedHeight);
+                    convertedlWidthValueLabel.SetValue(ContentControl.ContentProperty, convertedlWidth);
+                    originalNameValueLabel.SetValue(ContentControl.ContentProperty, Path.GetFileName(_imagesCollection[_imageIndex].PhotoPath));
+                    // With no file-name format, the converted name is the original base name plus the
+                    // lower-cased target type, or the original extension when no type is set. For
+                    // example, "IMG_1.JPG" with ImageType Png gives "IMG_1.png", and with no type it
+                    // gives "IMG_1.jpg".
+                    if (_conversionSettings.FileNameFormat == string.Empty)
+                    {
+                        convertedNameValueLabel.SetValue(ContentControl.ContentProperty, string.Format("{0}.{1}", Path.GetFileNameWithoutExtension(originalNameValueLabel.Content.ToString()),
+                            (_conversionSettings.ImageType == null ? Path.GetExtension(_imagesCollection[_imageIndex].PhotoPath).TrimStart('.') : _conversionSettings.ImageType.ToString()).ToLower()));
+                    }
+                    else
+                    {
+                        // RenameImage receives the format, the original name without its extension, a
+                        // lower-cased extension and the 1-based position of the photo in the collection.
+                        convertedNameValueLabel.SetValue(ContentControl.ContentProperty, ConversionTools.RenameImage(
+                            _conversionSettings.FileNameFormat,
+                            Path.GetFileNameWithoutExtension(originalNameValueLabel.Content.ToString()),
+                            "." + (_conversionSettings.ImageType == null ? Path.GetExtension(_imagesCollection[_imageIndex].PhotoPath).TrimStart('.') : _conversionSettings.ImageType.ToString()).ToLower(),
+                            _imageIndex + 1));
+
+                    }
+                }), null);
+
+
+                // Builds both bitmaps on the UI thread from the streams prepared above. Next is
+                // enabled only if another photo follows, and previous only if the index is above 0.
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.SendOrPostCallback(delegate
                 {
-                    // RenameImage receives the format, the original name without its extension, a
-                    // lower-cased extension and the 1-based position of the photo in the collection.
-                    convertedNameValueLabel.SetValue(ContentControl.ContentProperty, ConversionTools.RenameImage(
-                        _conversionSettings.FileNameFormat,
-                        Path.GetFileNameWithoutExtension(originalNameValueLabel.Content.ToString()),
-                        "." + (_conversionSettings.ImageType == null ? Path.GetExtension(_imagesCollection[_imageIndex].PhotoPath).TrimStart('.') : _conversionSettings.ImageType.ToString()).ToLower(),
-                        _imageIndex + 1));
+                    BitmapImage original = new BitmapImage();
+                    original.BeginInit();
+                    original.StreamSource = this.originalMemeoryStream;
+                    original.EndInit();
+                    originalImage.SetValue(System.Windows.Controls.Image.SourceProperty, original);
 
-                }
-            }), null);
+                    nextImageButton.SetValue(IsEnabledProperty, _imageIndex + 1 < _imagesCollection.Count);
+                    previousImageButton.SetValue(IsEnabledProperty, _imageIndex > 0);
 
+                    BitmapImage converted = new BitmapImage();
+                    converted.BeginInit();
+                    converted.StreamSource = this.convertedMemoryStream;
+                    converted.EndInit();
 
-            // Builds both bitmaps on the UI thread from the streams prepared above. Next is
-            // enabled only if another photo follows, and previous only if the index is above 0.
-            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.SendOrPostCallback(delegate
+                    previousImageButton.SetValue(IsEnabledProperty, _imageIndex > 0);
+                    convertedImage.SetValue(System.Windows.Controls.Image.SourceProperty, converted);
+                }), null);
+
+                data = null;
+                convertedPreviewImageBytes = null;
+            }
+            catch (Exception err)
             {
-                BitmapImage original = new BitmapImage();
-                original.BeginInit();
-                original.StreamSource = this.originalMemeoryStream;
-                original.EndInit();
-                originalImage.SetValue(System.Windows.Controls.Image.SourceProperty, original);
-
-                nextImageButton.SetValue(IsEnabledProperty, _imageIndex + 1 < _imagesCollection.Count);
-                previousImageButton.SetValue(IsEnabledProperty, _imageIndex > 0);
-
-                BitmapImage converted = new BitmapImage();
-                converted.BeginInit();
-                converted.StreamSource = this.convertedMemoryStream;
-                converted.EndInit();
-
-                previousImageButton.SetValue(IsEnabledProperty, _imageIndex > 0);
-                convertedImage.SetValue(System.Windows.Controls.Image.SourceProperty, converted);
-            }), null);
-
-            data = null;
-            convertedPreviewImageBytes = null;
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.SendOrPostCallback(delegate
+                {
+                    nextImageButton.SetValue(IsEnabledProperty, _imageIndex + 1 < _imagesCollection.Count);
+                    previousImageButton.SetValue(IsEnabledProperty, _imageIndex > 0);
+                    MessageBox.Show(err.Message);
+                }), null);
+            }
         }
 
         /// <summary>
@@ -315,8 +329,9 @@ namespace ImagesConverter
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            convertedMemoryStream.Dispose();
-            originalMemeoryStream.Dispose();
+            // Either stream is still null when the window closes before the first load has set it.
+            convertedMemoryStream?.Dispose();
+            originalMemeoryStream?.Dispose();
         }
     }
 }
