@@ -141,11 +141,12 @@ namespace ImagesConverter
         /// <returns>latest publish application version</returns>
         private Version GetLatestVesion()
         {
+            XmlTextReader reader = null;
             try
             {
                 string strLoc = "http://updates.imagesconverter.example/Application Version.xml";
 
-                XmlTextReader reader = new XmlTextReader(strLoc);
+                reader = new XmlTextReader(strLoc);
                 // Prohibiting DTDs means a document containing a DOCTYPE throws here. That lands
                 // in the catch, and the method returns null.
                 reader.DtdProcessing = DtdProcessing.Prohibit;
@@ -180,6 +181,11 @@ namespace ImagesConverter
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                // Closes the reader and its stream on every path, not only after a version is read.
+                reader?.Close();
             }
             return null;
         }
@@ -242,8 +248,10 @@ namespace ImagesConverter
                     for (int i = 0; i < add.ImagesToAdd.Count; i++)
                         _imagesCollection.Add(add.ImagesToAdd[i]);
                     // Selects the first image, not the newly added ones, so the details panel
-                    // always shows a valid item.
+                    // always shows a valid item. When it was already selected no SelectionChanged
+                    // comes, so Down and Bottom are set here for the longer list.
                     imagesListBox.SelectedIndex = 0;
+                    SetUpDownButtonsEnability(imagesListBox.SelectedIndex);
                 }
                 // Runs whether or not the dialog succeeded, so buttons match the list even after a
                 // cancel.
@@ -289,6 +297,7 @@ namespace ImagesConverter
                     for (int i = 0; i < add.ImagesToAdd.Count; i++)
                         _imagesCollection.Add(add.ImagesToAdd[i]);
                     imagesListBox.SelectedIndex = 0;
+                    SetUpDownButtonsEnability(imagesListBox.SelectedIndex);
                 }
                 SetButtonsEnabilty(imagesListBox.Items.Count > 0);
             }
