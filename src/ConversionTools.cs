@@ -2,7 +2,7 @@
  * Batch image operations on GDI+ bitmaps: watermarking, resizing, renaming, grayscale conversion,
  * flipping, rotating, JPEG saving, format lookup and reading a date property. Every method is
  * static and keeps no state. Most operations return a new bitmap and leave the input untouched.
- * AddMatermark is the exception: it draws onto the bitmap it is given and returns that same
+ * AddWatermark is the exception: it draws onto the bitmap it is given and returns that same
  * object. RotateImage relies on BoundingBox to size its output, and CreateNewImage chains
  * GetDecodeSize, ResizeImage and Save. GetNoImageAvailbleBitmap turns a GDI+ bitmap into a WPF
  * BitmapSource for display.
@@ -35,7 +35,7 @@ namespace ImagesConverter
         /// <param name="imageMargin">The left and right margin values for the image</param>
         /// <param name="imageSize">The size of the overlay image</param>
         /// <returns>A new bitmap with the text and image overlayed on it</returns>
-        public static System.Drawing.Bitmap AddMatermark(System.Drawing.Bitmap original,
+        public static System.Drawing.Bitmap AddWatermark(System.Drawing.Bitmap original,
                                string watermarkText,
                                System.Drawing.Font font, Color color,
                                eVerticalAlignment textVerticalAlignment,
@@ -372,14 +372,14 @@ namespace ImagesConverter
             Point[] points = new Point[] { topLeft, topRight, bottomRight, bottomLeft };
             // The four corners are joined with line segments, so the transformed path bounds cover
             // every rotated corner.
-            using (GraphicsPath gracePath = new GraphicsPath(points,
+            using (GraphicsPath boundsPath = new GraphicsPath(points,
                                                       new byte[] {(byte) PathPointType.Start,
                                                                    (byte) PathPointType.Line,
                                                                    (byte) PathPointType.Line,
                                                                    (byte) PathPointType.Line}))
             {
-                gracePath.Transform(matrix);
-                return Rectangle.Round(gracePath.GetBounds());
+                boundsPath.Transform(matrix);
+                return Rectangle.Round(boundsPath.GetBounds());
             }
         }
 
@@ -449,11 +449,11 @@ namespace ImagesConverter
         /// Matches a file extension to a specific image format
         /// </summary>
         /// <returns>ImageFormat - extension</returns>
-        public static ImageFormat GetImageFormatFromExtension(string p)
+        public static ImageFormat GetImageFormatFromExtension(string extension)
         {
             // Matching is exact and case-sensitive and includes the dot. ".JPG" or ".tif" returns
             // null, so callers should lower-case first and handle null.
-            switch (p)
+            switch (extension)
             {
                 case (".bmp"):
                     return ImageFormat.Bmp;
@@ -495,11 +495,11 @@ namespace ImagesConverter
             return imagePath;
         }
 
-        public static bool IsSupportedFile(string p)
+        public static bool IsSupportedFile(string path)
         {
             // Lower-casing means ".JPG" is accepted. A path with no extension yields an empty
             // string and returns false.
-            string fileFormat = System.IO.Path.GetExtension(p).ToLower();
+            string fileFormat = System.IO.Path.GetExtension(path).ToLower();
             return (fileFormat == ".bmp" || fileFormat == ".jpeg" || fileFormat == ".jpg"
                     || fileFormat == ".png" || fileFormat == ".tiff" || fileFormat == ".gif");
         }

@@ -305,7 +305,7 @@ namespace ImagesConverter
                     bitmap = ConversionTools.ConvertBlackAndWhite(bitmap);
 
                 //Waterwark
-                bitmap = ConversionTools.AddMatermark(bitmap, _conversionSettings.WatermarkText, _conversionSettings.WatermarkTextFont, _conversionSettings.WatermarkTextColor, _conversionSettings.WatermarkTextVerticalAlignment, _conversionSettings.WatermarkTextHorizontalAlignment, _conversionSettings.WaterMarkTextMargin, _conversionSettings.WaterMarkImageMargin, _conversionSettings.WatermarkImage, _conversionSettings.WatermarkImageVerticalAlignment, _conversionSettings.WatermarkImageHorizontalAlignment, _conversionSettings.WatermarkImageSize);
+                bitmap = ConversionTools.AddWatermark(bitmap, _conversionSettings.WatermarkText, _conversionSettings.WatermarkTextFont, _conversionSettings.WatermarkTextColor, _conversionSettings.WatermarkTextVerticalAlignment, _conversionSettings.WatermarkTextHorizontalAlignment, _conversionSettings.WaterMarkTextMargin, _conversionSettings.WaterMarkImageMargin, _conversionSettings.WatermarkImage, _conversionSettings.WatermarkImageVerticalAlignment, _conversionSettings.WatermarkImageHorizontalAlignment, _conversionSettings.WatermarkImageSize);
 
                 //Rotate and Flip
                 if (_conversionSettings.FlipBeforeRotate != null && (bool)_conversionSettings.FlipBeforeRotate)

@@ -283,7 +283,7 @@ namespace ImagesConverter
             }
             convertedHeight = TmpImage.Height;
             convertedlWidth = TmpImage.Width;
-            TmpImage = ConversionTools.AddMatermark(TmpImage, _conversionSettings.WatermarkText, _conversionSettings.WatermarkTextFont,
+            TmpImage = ConversionTools.AddWatermark(TmpImage, _conversionSettings.WatermarkText, _conversionSettings.WatermarkTextFont,
                  _conversionSettings.WatermarkTextColor, _conversionSettings.WatermarkTextVerticalAlignment,
                  _conversionSettings.WatermarkTextHorizontalAlignment, _conversionSettings.WaterMarkTextMargin, _conversionSettings.WaterMarkImageMargin, _conversionSettings.WatermarkImage,
                  _conversionSettings.WatermarkImageVerticalAlignment, _conversionSettings.WatermarkImageHorizontalAlignment,

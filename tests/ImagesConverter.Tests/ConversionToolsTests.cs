@@ -30,7 +30,7 @@ namespace ImagesConverter.Tests
             original.SetPixel(3, 4, Color.Red);
             ConversionSettings s = new ConversionSettings(ImageFormat.Png);
 
-            Bitmap result = ConversionTools.AddMatermark(original, s.WatermarkText, s.WatermarkTextFont, s.WatermarkTextColor,
+            Bitmap result = ConversionTools.AddWatermark(original, s.WatermarkText, s.WatermarkTextFont, s.WatermarkTextColor,
                 s.WatermarkTextVerticalAlignment, s.WatermarkTextHorizontalAlignment, s.WaterMarkTextMargin, s.WaterMarkImageMargin,
                 s.WatermarkImage, s.WatermarkImageVerticalAlignment, s.WatermarkImageHorizontalAlignment, s.WatermarkImageSize);
 
@@ -95,7 +95,7 @@ namespace ImagesConverter.Tests
         {
             WaterMarkMargin margin = new WaterMarkMargin { Left = left, Top = top, Right = right, Bottom = bottom };
 
-            Bitmap result = ConversionTools.AddMatermark(Filled(100, 80, Color.White), string.Empty, SystemFonts.DefaultFont, Color.Black,
+            Bitmap result = ConversionTools.AddWatermark(Filled(100, 80, Color.White), string.Empty, SystemFonts.DefaultFont, Color.Black,
                 eVerticalAlignment.Top, eHorizontalAlignment.Left, new WaterMarkMargin(), margin,
                 Filled(10, 10, Color.Red), vertical, horizontal, new Size(10, 10));
 
@@ -123,7 +123,7 @@ namespace ImagesConverter.Tests
             Font font = new Font(FontFamily.GenericSansSerif, 24);
             WaterMarkMargin margin = new WaterMarkMargin { Left = 4, Top = 4, Right = 4, Bottom = 4 };
 
-            Bitmap result = ConversionTools.AddMatermark(Filled(400, 200, Color.White), "WW", font, Color.Black,
+            Bitmap result = ConversionTools.AddWatermark(Filled(400, 200, Color.White), "WW", font, Color.Black,
                 vertical, horizontal, margin, new WaterMarkMargin(), null, eVerticalAlignment.Top, eHorizontalAlignment.Left, Size.Empty);
 
             Assert.True(HasDarkPixel(result, new Rectangle(markedLeft, markedTop, 200, 100)));
