@@ -13,7 +13,7 @@ namespace ImagesConverter
 {
     /// <summary>
     /// Interaction logic for AdvancedOptionsWindow.xaml: every ConversionSettings member gets a
-    /// control, filled from the settings it opens on; OK builds IT from the controls.
+    /// control, filled from the settings it opens on; OK builds ConversionSettings from the controls.
     /// </summary>
     public partial class AdvancedOptionsWindow : Window
     {
@@ -32,7 +32,7 @@ namespace ImagesConverter
         /// <summary>
         /// The settings built from the controls when OK closed the window.
         /// </summary>
-        public ConversionSettings IT;
+        public ConversionSettings ConversionSettings;
 
         public AdvancedOptionsWindow(ObservableCollection<Photo> images)
             : this(new ConversionSettings(null), images)
@@ -53,7 +53,7 @@ namespace ImagesConverter
         {
             ConversionSettings settings = GetSettings();
             if (settings == null) return;
-            IT = settings;
+            ConversionSettings = settings;
             DialogResult = true;
         }
 

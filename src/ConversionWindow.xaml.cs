@@ -48,12 +48,12 @@ namespace ImagesConverter
         private bool conversionCanceled = false;
         private ResourceManager rm;
 
-        public ConversionWindow(ConversionSettings it, ObservableCollection<Photo> ic)
+        public ConversionWindow(ConversionSettings conversionSettings, ObservableCollection<Photo> imagesCollection)
         {
             InitializeComponent();
             AdjustCulture();
-            _conversionSettings = it;
-            _imagesCollection = ic;
+            _conversionSettings = conversionSettings;
+            _imagesCollection = imagesCollection;
             folderPathTextBox.Focus();
             // With no saved default, the output goes to an "Exported images" folder next to the
             // executable, and that folder is created right away. A folder that cannot be made now
@@ -128,14 +128,14 @@ namespace ImagesConverter
         /// Stops at the first file that fails to delete, so later files are kept and only one
         /// message is shown. Each deleted file leaves the images list.
         /// </summary>
-        private void DeleteAllSourceFiles(Collection<Photo> ic)
+        private void DeleteAllSourceFiles(Collection<Photo> images)
         {
             try
             {
-                for (int i = 0; i < ic.Count; i++)
+                for (int i = 0; i < images.Count; i++)
                 {
-                    File.Delete(ic[i].PhotoPath);
-                    _imagesCollection.Remove(ic[i]);
+                    File.Delete(images[i].PhotoPath);
+                    _imagesCollection.Remove(images[i]);
                 }
             }
             catch (Exception err)
@@ -152,7 +152,7 @@ namespace ImagesConverter
         {
             // Marks the batch as finished on the UI thread; the open-folder button made visible
             // here changes what the start button and window closing do.
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object _lock)
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object state)
             {
                 // After a cancel or skipped images the bar is short of its maximum, so it is
                 // animated the rest of the way at 250 ms per missing image, e.g. 3 missing gives
@@ -170,7 +170,7 @@ namespace ImagesConverter
 
         private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object interval)
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object state)
             {
                 // The percentage is based on the index before the current image, so during the run
                 // it never reaches 100; the completed handler sets the taskbar to full.
@@ -233,7 +233,7 @@ namespace ImagesConverter
             worker.DoWork += (s, ev) =>
             {
                 // Share of 100 for each image, e.g. 4 images give 25 per image.
-                float dif = (float)100 / _imagesCollection.Count;
+                float percent = 100F / _imagesCollection.Count;
                 for (int i = 0; i < _imagesCollection.Count; i++)
                 {
                     if (conversionCanceled == false)
@@ -242,14 +242,14 @@ namespace ImagesConverter
                         // on before it runs.
                         int imageNumber = i + 1;
                         this.Dispatcher.BeginInvoke(DispatcherPriority.Background,
-                            (SendOrPostCallback)delegate(object _lock)
+                            (SendOrPostCallback)delegate(object state)
                             {
                                 convertionProgressLabel.SetValue(Label.ContentProperty, string.Format(rm.GetString("convertionProgressLabel2", culture), imageNumber, _imagesCollection.Count));
                             }, null);
                         // ConvertImage catches its own errors, so one bad file does not end the
                         // loop; only the Cancel choice in its dialog does.
                         ConvertImage(_imagesCollection[i].PhotoPath, i + 1);
-                        worker.ReportProgress((int)(i * dif));
+                        worker.ReportProgress((int)(i * percent));
                     }
                     else
                         break;
@@ -275,7 +275,7 @@ namespace ImagesConverter
 
                 int previewHeight = bitmap.Height;
                 int previewWidth = bitmap.Width;
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object _lock)
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object state)
                     {
                         MemoryStream _ms = new MemoryStream(bytes);
                         BitmapImage _bitmapImage = new BitmapImage();
@@ -304,7 +304,7 @@ namespace ImagesConverter
                 if (_conversionSettings.BlackAndWhite)
                     bitmap = ConversionTools.ConvertBlackAndWhite(bitmap);
 
-                //Waterwark
+                //Watermark
                 bitmap = ConversionTools.AddWatermark(bitmap, _conversionSettings.WatermarkText, _conversionSettings.WatermarkTextFont, _conversionSettings.WatermarkTextColor, _conversionSettings.WatermarkTextVerticalAlignment, _conversionSettings.WatermarkTextHorizontalAlignment, _conversionSettings.WaterMarkTextMargin, _conversionSettings.WaterMarkImageMargin, _conversionSettings.WatermarkImage, _conversionSettings.WatermarkImageVerticalAlignment, _conversionSettings.WatermarkImageHorizontalAlignment, _conversionSettings.WatermarkImageSize);
 
                 //Rotate and Flip
@@ -357,7 +357,7 @@ namespace ImagesConverter
                 }
                 _convertedImages.Add(_imagesCollection[imageIndex - 1]);
 
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object _lock)
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object state)
                 {
                     allFilesProgressBar.BeginAnimation(ProgressBar.ValueProperty, new DoubleAnimation(allFilesProgressBar.Value, allFilesProgressBar.Value + 1, new Duration(TimeSpan.FromMilliseconds(250))));
                 }, null);
@@ -369,7 +369,7 @@ namespace ImagesConverter
                 // After the last image the file bar is left full; before any other image it is
                 // reset to zero.
                 if (imageIndex != _imagesCollection.Count)
-                    this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object _lock)
+                    this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object state)
                     {
                         fileProgressBar.BeginAnimation(ProgressBar.ValueProperty, new DoubleAnimation(0, new Duration(TimeSpan.FromMilliseconds(0))));
                     }, null);
@@ -381,7 +381,7 @@ namespace ImagesConverter
             {
                 ms?.Dispose();
                 bitmap?.Dispose();
-                this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object _lock)
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object state)
                  {
                      allFilesProgressBar.SetValue(ProgressBar.ForegroundProperty, System.Windows.Media.Brushes.Red);
                      fileProgressBar.SetValue(ProgressBar.ForegroundProperty, System.Windows.Media.Brushes.Red);
@@ -393,7 +393,7 @@ namespace ImagesConverter
                 if (MessageBox.Show(String.Format(rm.GetString("conversionerror", culture), Path.GetFileNameWithoutExtension(sourcePath)), rm.GetString("error", culture), MessageBoxButton.OKCancel, MessageBoxImage.Error) == MessageBoxResult.Cancel)
                     conversionCanceled = true;
                 else
-                    this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object _lock)
+                    this.Dispatcher.BeginInvoke(DispatcherPriority.Background, (SendOrPostCallback)delegate(object state)
                      {
                          // Brings back the normal green shown in the window markup after the red
                          // error state.
@@ -409,9 +409,9 @@ namespace ImagesConverter
         /// Maps the rotate setting to a signed angle, with negative meaning counter-clockwise; any
         /// other value leaves the bitmap unchanged.
         /// </summary>
-        private System.Drawing.Bitmap RotateImage(System.Drawing.Bitmap bitmap, eRatate r)
+        private System.Drawing.Bitmap RotateImage(System.Drawing.Bitmap bitmap, eRatate rotate)
         {
-            switch (r)
+            switch (rotate)
             {
                 case eRatate.Rotate90DegreeCounterClockwise:
                     return ConversionTools.RotateImage(bitmap, -90);
@@ -427,9 +427,9 @@ namespace ImagesConverter
         /// <summary>
         /// The two flags are horizontal and vertical; any other value leaves the bitmap unchanged.
         /// </summary>
-        private System.Drawing.Bitmap FlipImage(System.Drawing.Bitmap bitmap, eFlip f)
+        private System.Drawing.Bitmap FlipImage(System.Drawing.Bitmap bitmap, eFlip flip)
         {
-            switch (f)
+            switch (flip)
             {
                 case eFlip.FlipHorizantally:
                     return ConversionTools.FlipImage(bitmap, true, false);

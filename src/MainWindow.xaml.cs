@@ -655,7 +655,7 @@ namespace ImagesConverter
             {
                 // The returned settings replace the format-based defaults. convertButton_Click and
                 // preveiwToolbarButton_Click use them whenever conversionSettings is not null.
-                conversionSettings = window.IT;
+                conversionSettings = window.ConversionSettings;
 
                 //advanced option has not been shown before so select advanced options in output format list box
                 if (imageFormatComboBox.SelectedIndex != 5)
