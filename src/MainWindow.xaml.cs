@@ -28,9 +28,9 @@ namespace ImagesConverter
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// ni is used to show the notify icon
+        /// The icon shown in the notification area
         /// </summary>
-        private IC.NotifyIcon ni = new IC.NotifyIcon();
+        private IC.NotifyIcon notifyIcon = new IC.NotifyIcon();
         private ConversionSettings conversionSettings;
 
         private ObservableCollection<Photo> _imagesCollection;
@@ -104,8 +104,8 @@ namespace ImagesConverter
         /// </summary>
         private void CheckForNewUpdates()
         {
-            Version latestVersion = GetLatestVesion();
-            Version currentVersion = GetCurrentVesion();
+            Version latestVersion = GetLatestVersion();
+            Version currentVersion = GetCurrentVersion();
 
             //The latest publish application version is greater than current application version
             if (currentVersion.CompareTo(latestVersion) < 0)
@@ -130,7 +130,7 @@ namespace ImagesConverter
         /// Get current application version.
         /// </summary>
         /// <returns>current application version</returns>
-        private Version GetCurrentVesion()
+        private Version GetCurrentVersion()
         {
             return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
         }
@@ -139,7 +139,7 @@ namespace ImagesConverter
         /// Get latest application version
         /// </summary>
         /// <returns>latest publish application version</returns>
-        private Version GetLatestVesion()
+        private Version GetLatestVersion()
         {
             XmlTextReader reader = null;
             try
@@ -198,7 +198,7 @@ namespace ImagesConverter
             //check if application run on Windows Vista or higher
             if (Environment.OSVersion.Version.Major >= 6)
             {
-                menu1.Background = System.Windows.Media.Brushes.Transparent;
+                mainMenu.Background = System.Windows.Media.Brushes.Transparent;
                 //load aero on MainWindow with thickness (0, 23, 0, 0)
                 AeroForms.ApplyAero(this, new Thickness(0, 23, 0, 0));
             }
@@ -306,11 +306,11 @@ namespace ImagesConverter
         /// <summary>
         /// Get Images file name from directory path.
         /// </summary>
-        /// <param name="p">Directory path.</param>
+        /// <param name="directoryPath">Directory path.</param>
         /// <returns>Images file name.</returns>
-        private string[] GetDirectoryImages(string p)
+        private string[] GetDirectoryImages(string directoryPath)
         {
-            string[] files = Directory.GetFiles(p);
+            string[] files = Directory.GetFiles(directoryPath);
 
             string[] images = GetImages(files);
 
@@ -320,12 +320,12 @@ namespace ImagesConverter
         /// <summary>
         /// Get images file name from string array.
         /// </summary>
-        /// <param name="p">Files names</param>
+        /// <param name="files">Files names</param>
         /// <returns>Images file name.</returns>
-        private string[] GetImages(string[] p)
+        private string[] GetImages(string[] files)
         {
             Collection<string> collection = new Collection<string>();
-            foreach (string file in p)
+            foreach (string file in files)
             {
                 if (ConversionTools.IsSupportedFile(file))
                 {
@@ -439,7 +439,7 @@ namespace ImagesConverter
                 }
                 else
                 {
-                    ni.Visible = false;
+                    notifyIcon.Visible = false;
                 }
 
             }
@@ -495,7 +495,7 @@ namespace ImagesConverter
         /// </summary>
         private void previewConvertedImages_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            preveiwToolbarButton_Click(null, null);
+            previewToolbarButton_Click(null, null);
         }
 
         /// <summary>
@@ -519,7 +519,7 @@ namespace ImagesConverter
         /// </summary>
         private void totheTopMenuItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            upArrowToolbarButton_Click(null, null);
+            topToolbarButton_Click(null, null);
             // Focus returns to the list after a context-menu action so keyboard navigation
             // continues from the moved item.
             imagesListBox.Focus();
@@ -530,7 +530,7 @@ namespace ImagesConverter
         /// </summary>
         private void toTheDownMenuItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            downArrowToolbarButton_Click(null, null);
+            bottomToolbarButton_Click(null, null);
             imagesListBox.Focus();
         }
 
@@ -546,7 +546,7 @@ namespace ImagesConverter
         /// <summary>
         /// This handler is used to preview converted images.
         /// </summary>
-        private void preveiwToolbarButton_Click(object sender, RoutedEventArgs e)
+        private void previewToolbarButton_Click(object sender, RoutedEventArgs e)
         {
             PreviewImagesWindow preview;
             if (conversionSettings == null)
@@ -554,7 +554,7 @@ namespace ImagesConverter
                 preview = new PreviewImagesWindow(new ConversionSettings(GetOutputFormat()), _imagesCollection, imagesListBox.SelectedIndex)
                 {
                     Icon = Icon,
-                    Title = preveiwToolbarButton.ToolTip.ToString(),
+                    Title = previewToolbarButton.ToolTip.ToString(),
                 };
             }
             else
@@ -562,7 +562,7 @@ namespace ImagesConverter
                 preview = new PreviewImagesWindow(conversionSettings, _imagesCollection, imagesListBox.SelectedIndex)
                 {
                     Icon = Icon,
-                    Title = preveiwToolbarButton.ToolTip.ToString(),
+                    Title = previewToolbarButton.ToolTip.ToString(),
                 };
             }
 
@@ -617,7 +617,7 @@ namespace ImagesConverter
             item = GetMenuItem(imagesListBoxContextMenu, 8);
             item.IsEnabled = enabled;
 
-            upArrowToolbarButton.IsEnabled = upToolbarButton.IsEnabled = enabled;
+            topToolbarButton.IsEnabled = upToolbarButton.IsEnabled = enabled;
 
 
             //if images index is at the end of images list then disabled the dowm menu item
@@ -628,7 +628,7 @@ namespace ImagesConverter
             item = GetMenuItem(imagesListBoxContextMenu, 9);
             item.IsEnabled = enabled;
 
-            downArrowToolbarButton.IsEnabled = downToolbarButton.IsEnabled = enabled;
+            bottomToolbarButton.IsEnabled = downToolbarButton.IsEnabled = enabled;
 
 
         }
@@ -654,7 +654,7 @@ namespace ImagesConverter
             if (window.ShowDialog() == true && (bool)window.DialogResult)
             {
                 // The returned settings replace the format-based defaults. convertButton_Click and
-                // preveiwToolbarButton_Click use them whenever conversionSettings is not null.
+                // previewToolbarButton_Click use them whenever conversionSettings is not null.
                 conversionSettings = window.ConversionSettings;
 
                 //advanced option has not been shown before so select advanced options in output format list box
@@ -710,11 +710,11 @@ namespace ImagesConverter
             // from wraparound. Fractions are truncated, for example 120.7 is stored as 120.
             Properties.Settings.Default.zoomValue = (uint)zoomSlider.Value;
 
-            ni.Visible = false;
+            notifyIcon.Visible = false;
             // The tray icon is hidden and disposed explicitly. Otherwise a NotifyIcon can linger
             // in the tray after the process exits.
-            ni.Dispose();
-            ni = null;
+            notifyIcon.Dispose();
+            notifyIcon = null;
             rm.ReleaseAllResources();
 
             // Save comes last so the zoom value written above is persisted.
@@ -740,7 +740,7 @@ namespace ImagesConverter
         /// <summary>
         /// This handler is used to show Images Converter MainWindow.
         /// </summary>
-        private void ni_Click(object sender, EventArgs e)
+        private void notifyIcon_Click(object sender, EventArgs e)
         {
             WindowState = previousWindowsState;
         }
@@ -768,13 +768,13 @@ namespace ImagesConverter
         /// </summary>
         private void upToolbarButton_Click(object sender, RoutedEventArgs e)
         {
-            int image = imagesListBox.SelectedIndex;
-            var images = _imagesCollection[image];
-            _imagesCollection.RemoveAt(image);
+            int index = imagesListBox.SelectedIndex;
+            var photo = _imagesCollection[index];
+            _imagesCollection.RemoveAt(index);
             // The item is removed and reinserted one place earlier. Callers must ensure the index
             // is above 0, which SetUpDownButtonsEnability does by disabling Up at the top.
-            _imagesCollection.Insert(image -= 1, images);
-            imagesListBox.SelectedIndex = image;
+            _imagesCollection.Insert(index -= 1, photo);
+            imagesListBox.SelectedIndex = index;
         }
 
         /// <summary>
@@ -782,19 +782,19 @@ namespace ImagesConverter
         /// </summary>
         private void downToolbarButton_Click(object sender, RoutedEventArgs e)
         {
-            int image = imagesListBox.SelectedIndex;
-            var images = _imagesCollection[image];
-            _imagesCollection.RemoveAt(image);
+            int index = imagesListBox.SelectedIndex;
+            var photo = _imagesCollection[index];
+            _imagesCollection.RemoveAt(index);
             // Valid only when another item follows the selection. Down is disabled at the last
             // item by SetUpDownButtonsEnability.
-            _imagesCollection.Insert(image += 1, images);
-            imagesListBox.SelectedIndex = image;
+            _imagesCollection.Insert(index += 1, photo);
+            imagesListBox.SelectedIndex = index;
         }
 
         /// <summary>
         /// Event handler used to move selected image to the top of the image list.
         /// </summary>
-        private void upArrowToolbarButton_Click(object sender, RoutedEventArgs e)
+        private void topToolbarButton_Click(object sender, RoutedEventArgs e)
         {
             // The item is read before RemoveAt. After removal, SelectedIndex no longer refers to
             // it.
@@ -807,7 +807,7 @@ namespace ImagesConverter
         /// <summary>
         /// Event handler used to move selected image to the bottom of the image list. 
         /// </summary>
-        private void downArrowToolbarButton_Click(object sender, RoutedEventArgs e)
+        private void bottomToolbarButton_Click(object sender, RoutedEventArgs e)
         {
             var select = _imagesCollection[imagesListBox.SelectedIndex];
             _imagesCollection.RemoveAt(imagesListBox.SelectedIndex);
@@ -863,9 +863,9 @@ namespace ImagesConverter
             fileMenuItem.Header = rm.GetString("fileMenuButton", culture);
             toolsMenuItem.Header = rm.GetString("toolsMenuButton", culture);
 
-            optionsAllToolbarButton.ToolTip = optionMenuItem.Header = rm.GetString("optionMenuButton", culture);
+            optionsToolbarButton.ToolTip = optionMenuItem.Header = rm.GetString("optionMenuButton", culture);
 
-            preveiwToolbarButton.ToolTip = rm.GetString("previewButton", culture);
+            previewToolbarButton.ToolTip = rm.GetString("previewButton", culture);
 
             item = GetMenuItem(imagesListBoxContextMenu, 1);
             item.Header = openFolderToolbarButton.ToolTip = rm.GetString("openFolderButton", culture);
@@ -876,10 +876,10 @@ namespace ImagesConverter
 
 
             item = GetMenuItem(imagesListBoxContextMenu, 8);
-            item.Header = upArrowToolbarButton.ToolTip = rm.GetString("topofList", culture);
+            item.Header = topToolbarButton.ToolTip = rm.GetString("topofList", culture);
 
             item = GetMenuItem(imagesListBoxContextMenu, 9);
-            item.Header = downArrowToolbarButton.ToolTip = rm.GetString("bottomofList", culture);
+            item.Header = bottomToolbarButton.ToolTip = rm.GetString("bottomofList", culture);
 
             adddirectoryToolbarButton.ToolTip = rm.GetString("addFolder", culture);
             sendFeedbackMenuItem.Header = rm.GetString("sendFeedbackMenuItem", culture);
@@ -917,8 +917,7 @@ namespace ImagesConverter
         {
             // The cast throws InvalidCastException if the index lands on a Separator, so callers
             // must pass only the menu-item positions listed in SetUpDownButtonsEnability.
-            MenuItem item = (MenuItem)cm.Items[i];
-            return item;
+            return (MenuItem)cm.Items[i];
         }
 
         /// <summary>
@@ -957,7 +956,7 @@ namespace ImagesConverter
             imageWidthValueLabel.Content = _imagesCollection[imageIndex].PhotoWidth;
             imageTakenDateValueLabel.Content = _imagesCollection[imageIndex].PhotoTakenDateTime;
             // "none" is the marker for a missing taken date. That row is then greyed out.
-            imageTakenDateLabel.IsEnabled = imageTakenDateValueLabel.IsEnabled = _imagesCollection[imageIndex].PhotoTakenDateTime == "none" ? false : true;
+            imageTakenDateLabel.IsEnabled = imageTakenDateValueLabel.IsEnabled = _imagesCollection[imageIndex].PhotoTakenDateTime != "none";
 
             // The thumbnail is read into memory so the file is not held open by the decoder.
             byte[] buffer = File.ReadAllBytes(_imagesCollection[imageIndex].ThumbnailPhotoPath);
@@ -978,7 +977,7 @@ namespace ImagesConverter
         /// <param name="enable">True or false</param>
         private void SetButtonsEnabilty(bool enable)
         {
-            deleteMenuItem.IsEnabled = deleteAllMenuItem.IsEnabled = convertButton.IsEnabled = convertButton.IsEnabled = preveiwToolbarButton.IsEnabled = openFolderToolbarButton.IsEnabled = removeToolbarButton.IsEnabled = deleteAllToolbarButton.IsEnabled = enable;
+            deleteMenuItem.IsEnabled = deleteAllMenuItem.IsEnabled = convertButton.IsEnabled = previewToolbarButton.IsEnabled = openFolderToolbarButton.IsEnabled = removeToolbarButton.IsEnabled = deleteAllToolbarButton.IsEnabled = enable;
         }
 
         /// <summary>
@@ -990,15 +989,15 @@ namespace ImagesConverter
             // dialog after a language change.
             rm = new ResourceManager("ImagesConverter.Resources.strings", typeof(MainWindow).Assembly);
 
-            ni.BalloonTipText = Title;
-            ni.Text = Title;
+            notifyIcon.BalloonTipText = Title;
+            notifyIcon.Text = Title;
             // The icon is loaded from a path relative to the current working directory, not the
             // executable's folder.
-            ni.Icon = new System.Drawing.Icon("images.ico");
-            ni.Visible = true;
+            notifyIcon.Icon = new System.Drawing.Icon("images.ico");
+            notifyIcon.Visible = true;
             // Each call adds another Click handler and a new context menu to the same NotifyIcon,
-            // so toggling the option repeatedly attaches ni_Click more than once.
-            ni.Click += new EventHandler(ni_Click);
+            // so toggling the option repeatedly attaches notifyIcon_Click more than once.
+            notifyIcon.Click += new EventHandler(notifyIcon_Click);
 
             IC.ContextMenu cm = new IC.ContextMenu();
 
@@ -1010,7 +1009,7 @@ namespace ImagesConverter
             close.Click += new EventHandler(miClose_Click);
             cm.MenuItems.Add(close);
 
-            ni.ContextMenu = cm;
+            notifyIcon.ContextMenu = cm;
         }
 
         /// <summary>
