@@ -37,7 +37,7 @@ namespace ImagesConverter
         /// the converted image source, and disposed when the window closes.
         /// </summary>
         MemoryStream convertedMemoryStream;
-        MemoryStream originalMemeoryStream;
+        MemoryStream originalMemoryStream;
         /// <summary>
         /// File named "tmp" beside the executable. ConvertImage deletes and rewrites it with the
         /// fully converted photo on every load.
@@ -64,14 +64,14 @@ namespace ImagesConverter
         /// selectedIndex must be a valid position in images, because the first load reads that
         /// entry directly without checking.
         /// </summary>
-        public PreviewImagesWindow(ConversionSettings cs, ObservableCollection<Photo> images, int selectedIndex)
+        public PreviewImagesWindow(ConversionSettings conversionSettings, ObservableCollection<Photo> images, int selectedIndex)
         {
             this.InitializeComponent();
             AdjustCulture();
             this.Height = 650;
             this.Width = 975;
             _imagesCollection = images;
-            _conversionSettings = cs;
+            _conversionSettings = conversionSettings;
             _imageIndex = selectedIndex;
             this.SetImages();
         }
@@ -104,7 +104,7 @@ namespace ImagesConverter
             convertedImageDetailGroupBox.Header = r.GetString("convertedImageDetailGroupBox", culture);
 
 
-            convertedNameLabel.Content = originalNameLabel.Content = r.GetString("nameLabel", culture); ;
+            convertedNameLabel.Content = originalNameLabel.Content = r.GetString("nameLabel", culture);
             convertedHeightLabel.Content = originalHeightLabel.Content = r.GetString("heightLabel", culture);
             convertedWidthLabel.Content = originalWidthLabel.Content = r.GetString("widthLabel", culture);
 
@@ -116,16 +116,16 @@ namespace ImagesConverter
             r.ReleaseAllResources();
 }
         /// <summary>
-        /// b true moves to the next photo, false to the previous one. There is no bounds check
+        /// next true moves to the next photo, false to the previous one. There is no bounds check
         /// here; the buttons are only enabled when the move stays in range.
         /// </summary>
-        void SetImages(bool b)
+        void SetImages(bool next)
         {
             // Both buttons stay disabled until the last dispatcher callback of
             // UpdateImageControls re-enables them, so only one load is in flight at a time.
             nextImageButton.IsEnabled = false;
             previousImageButton.IsEnabled = false;
-            if (b==true)
+            if (next)
             {
                 _imageIndex++;
             }
@@ -165,12 +165,12 @@ namespace ImagesConverter
                 // The original side shows the photo's thumbnail file, while the converted side is
                 // built from the full PhotoPath.
                 byte[] data = File.ReadAllBytes(_imagesCollection[_imageIndex].ThumbnailPhotoPath);
-                this.originalMemeoryStream = new MemoryStream(data);
+                this.originalMemoryStream = new MemoryStream(data);
                 int convertedHeight = 0;
-                int convertedlWidth = 0;
+                int convertedWidth = 0;
                 // Writes the converted photo to _tmpImagePath and returns its height and width as they
                 // were after resizing.
-                this.ConvertImage(this._imagesCollection[_imageIndex].PhotoPath, ref convertedHeight, ref convertedlWidth);
+                this.ConvertImage(this._imagesCollection[_imageIndex].PhotoPath, ref convertedHeight, ref convertedWidth);
 
                 string filename = tmpFolderPath + "converted";
                 byte[] convertedPreviewImageBytes = File.ReadAllBytes(_tmpImagePath);
@@ -192,9 +192,9 @@ namespace ImagesConverter
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.SendOrPostCallback(delegate
                 {
                     originalHeightValueLabel.SetValue(ContentControl.ContentProperty, _imagesCollection[_imageIndex].PhotoHeight);
-                    originallWidthValueLabel.SetValue(ContentControl.ContentProperty, _imagesCollection[_imageIndex].PhotoWidth);
-                    convertedlHeightValueLabel.SetValue(ContentControl.ContentProperty, convertedHeight);
-                    convertedlWidthValueLabel.SetValue(ContentControl.ContentProperty, convertedlWidth);
+                    originalWidthValueLabel.SetValue(ContentControl.ContentProperty, _imagesCollection[_imageIndex].PhotoWidth);
+                    convertedHeightValueLabel.SetValue(ContentControl.ContentProperty, convertedHeight);
+                    convertedWidthValueLabel.SetValue(ContentControl.ContentProperty, convertedWidth);
                     originalNameValueLabel.SetValue(ContentControl.ContentProperty, Path.GetFileName(_imagesCollection[_imageIndex].PhotoPath));
                     // With no file-name format, the converted name is the original base name plus the
                     // lower-cased target type, or the original extension when no type is set. For
@@ -225,7 +225,7 @@ namespace ImagesConverter
                 {
                     BitmapImage original = new BitmapImage();
                     original.BeginInit();
-                    original.StreamSource = this.originalMemeoryStream;
+                    original.StreamSource = this.originalMemoryStream;
                     original.EndInit();
                     originalImage.SetValue(System.Windows.Controls.Image.SourceProperty, original);
 
@@ -237,12 +237,8 @@ namespace ImagesConverter
                     converted.StreamSource = this.convertedMemoryStream;
                     converted.EndInit();
 
-                    previousImageButton.SetValue(IsEnabledProperty, _imageIndex > 0);
                     convertedImage.SetValue(System.Windows.Controls.Image.SourceProperty, converted);
                 }), null);
-
-                data = null;
-                convertedPreviewImageBytes = null;
             }
             catch (Exception err)
             {
@@ -260,7 +256,7 @@ namespace ImagesConverter
         /// image watermarks, then save to _tmpImagePath. The size reported back is taken after
         /// resizing and before the watermarks.
         /// </summary>
-        private void ConvertImage(string sourcePath, ref int convertedHeight, ref int convertedlWidth)
+        private void ConvertImage(string sourcePath, ref int convertedHeight, ref int convertedWidth)
         {
             byte[] originalPreviewImageBytes = File.ReadAllBytes(sourcePath);
             MemoryStream previewimageStream = new MemoryStream(originalPreviewImageBytes);
@@ -282,7 +278,7 @@ namespace ImagesConverter
                 TmpImage = ConversionTools.ResizeImage(TmpImage, _conversionSettings.PercentValue);
             }
             convertedHeight = TmpImage.Height;
-            convertedlWidth = TmpImage.Width;
+            convertedWidth = TmpImage.Width;
             TmpImage = ConversionTools.AddWatermark(TmpImage, _conversionSettings.WatermarkText, _conversionSettings.WatermarkTextFont,
                  _conversionSettings.WatermarkTextColor, _conversionSettings.WatermarkTextVerticalAlignment,
                  _conversionSettings.WatermarkTextHorizontalAlignment, _conversionSettings.WaterMarkTextMargin, _conversionSettings.WaterMarkImageMargin, _conversionSettings.WatermarkImage,
@@ -331,7 +327,7 @@ namespace ImagesConverter
         {
             // Either stream is still null when the window closes before the first load has set it.
             convertedMemoryStream?.Dispose();
-            originalMemeoryStream?.Dispose();
+            originalMemoryStream?.Dispose();
         }
     }
 }
