@@ -168,7 +168,7 @@ namespace ImagesConverter {
                 // "fr-FR strFrench" gives "fr-FR" and "strFrench". The cast to byte wraps if the
                 // space lies past position 254.
                 byte index = (byte)(languages[i].IndexOf(' ') + 1);
-                AddLanguage(this.languagesListBox, rm, languages[i].Substring(0, (int)index - 1), languages[i].Substring((int)index));
+                AddLanguage(this.languagesListBox, rm, languages[i].Substring(0, index - 1), languages[i].Substring(index));
             }
             this.languageLabel.Content = this.languageTabItem.Header + " : ";
 
@@ -200,10 +200,10 @@ namespace ImagesConverter {
 
 
             // The request link is added in code so its text can come from the localized resources.
-            Run inlein = new Run(rm.GetString("sendYourLanguageTB", culture));
-            Hyperlink hyperlein = new Hyperlink(inlein);
-            hyperlein.Click += new RoutedEventHandler(Hyperlink_Click);
-            this.sendYourLanguageTB.Inlines.Add(hyperlein);
+            Run run = new Run(rm.GetString("sendYourLanguageTB", culture));
+            Hyperlink hyperlink = new Hyperlink(run);
+            hyperlink.Click += new RoutedEventHandler(Hyperlink_Click);
+            this.sendYourLanguageTB.Inlines.Add(hyperlink);
 
             // All strings have been read by now; the items keep their text after the resources are
             // released.

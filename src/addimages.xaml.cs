@@ -30,7 +30,7 @@ namespace ImagesConverter
         ObservableCollection<Photo> _originalImagesCollection;
         Collection<Photo> _imagesToAddCollection;
         String[] _fileNames;
-        private bool isCancled;
+        private bool isCanceled;
         CultureInfo culture;
         String tmpFolderPath = String.Format(@"{0}\Images Converter\", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
         string titleTextFormat;
@@ -85,13 +85,13 @@ namespace ImagesConverter
 
             // A cancelled run must not set DialogResult to true; the window has already been
             // closed with false.
-            if (!isCancled)
+            if (!isCanceled)
                 Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate { DialogResult = true; }), null);
         }
 
         private void cancelButton_Click(object sender, RoutedEventArgs e)
         {
-            isCancled = true;
+            isCanceled = true;
             DialogResult = false;
         }
 
@@ -101,7 +101,7 @@ namespace ImagesConverter
             // stops at its next check.
             if (DialogResult == false || !DialogResult.HasValue)
             {
-                isCancled = true;
+                isCanceled = true;
             }
 
             // The resource manager is only used by this window, so its cached resource sets are
@@ -131,7 +131,7 @@ namespace ImagesConverter
                 {
                     for (int i = 0; i < _fileNames.Length; i++)
                     {
-                        if (isCancled)
+                        if (isCanceled)
                         {
                             return;
                         }
@@ -201,8 +201,8 @@ namespace ImagesConverter
                             {
                                 Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate
                                 {
-                                    System.Windows.Media.Brush progreessbarForegroundBrushDefault = (System.Windows.Media.Brush)new BrushConverter().ConvertFrom("#FF01D328");
-                                    workProgressBar.SetValue(ProgressBar.ForegroundProperty, progreessbarForegroundBrushDefault);
+                                    System.Windows.Media.Brush progressBarForegroundBrushDefault = (System.Windows.Media.Brush)new BrushConverter().ConvertFrom("#FF01D328");
+                                    workProgressBar.SetValue(ProgressBar.ForegroundProperty, progressBarForegroundBrushDefault);
                                     Owner.TaskbarItemInfo.ProgressState = System.Windows.Shell.TaskbarItemProgressState.Normal;
                                 }), null);
                             }
@@ -210,7 +210,7 @@ namespace ImagesConverter
                             {
                                 // Cancel in the error box stops the loop at the next check and
                                 // closes the dialog with a false result.
-                                isCancled = true;
+                                isCanceled = true;
                                 Dispatcher.BeginInvoke(DispatcherPriority.Background, new SendOrPostCallback(delegate { DialogResult = false; }), null);
                             }
 
@@ -244,24 +244,24 @@ namespace ImagesConverter
         /// then 1.46, returned as "1.46 MB". Sizes of a gigabyte or more fall through and are
         /// returned without a unit.
         /// </summary>
-        private string GetImageSize(float l)
+        private string GetImageSize(float length)
         {
             byte count = 0;
-            while (l >= 1024)
+            while (length >= 1024)
             {
-                l /= 1024F;
+                length /= 1024F;
                 count++;
             }
             switch (count)
             {
                 case 0:
-                    return String.Format("{0:0.00} bytes", l);
+                    return String.Format("{0:0.00} bytes", length);
                 case 1:
-                    return String.Format("{0:0.00} KB", l);
+                    return String.Format("{0:0.00} KB", length);
                 case 2:
-                    return String.Format("{0:0.00} MB", l);
+                    return String.Format("{0:0.00} MB", length);
             }
-            return l.ToString();
+            return length.ToString();
         }
 
         public Collection<Photo> ImagesToAdd
