@@ -212,9 +212,6 @@ namespace ImagesConverter
 
         private void AdjustCulture()
         {
-            culture = CultureInfo.CurrentCulture;
-            // The configured culture replaces the current one, so the current culture is never
-            // used.
             culture = CultureInfo.CreateSpecificCulture(Settings.Default.appculture);
 
             //Adjust Resourses

@@ -830,8 +830,6 @@ namespace ImagesConverter
         /// </summary>
         private void AdjustCulture()
         {
-            culture = CultureInfo.CurrentCulture;
-
             // The culture always comes from the saved appculture setting. CreateSpecificCulture
             // maps a neutral name to a specific culture.
             culture = CultureInfo.CreateSpecificCulture(Properties.Settings.Default.appculture);

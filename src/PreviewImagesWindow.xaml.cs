@@ -97,7 +97,6 @@ namespace ImagesConverter
         /// </summary>
         private void AdjustCulture()
         {
-            culture = CultureInfo.CurrentCulture;
             culture = CultureInfo.CreateSpecificCulture(Properties.Settings.Default.appculture);
             ResourceManager r = new ResourceManager("ImagesConverter.Resources.strings", typeof(MainWindow).Assembly);           
             originalImageDetailGroupBox.Header = r.GetString("originalImageDetailGroupBox", culture);

@@ -151,9 +151,7 @@ namespace ImagesConverter {
 
         private void AdjustCulture() {
 
-            this.culture = System.Globalization.CultureInfo.CurrentCulture;
-            // The saved culture replaces the current one; a name CreateSpecificCulture does not
-            // accept throws here.
+            // A saved culture name that CreateSpecificCulture does not accept throws here.
             this.culture = System.Globalization.CultureInfo.CreateSpecificCulture(Properties.Settings.Default.appculture);
             ResourceManager rm = new ResourceManager("ImagesConverter.Resources.strings", typeof(SettingsWindow).Assembly);
 

@@ -111,10 +111,7 @@ namespace ImagesConverter
 
         private void AdjustCulture()
         {
-            culture = CultureInfo.CurrentCulture;
-
-            // The configured application culture replaces the current culture and sets the
-            // language of every string read below.
+            // The configured application culture sets the language of every string read below.
             culture = CultureInfo.CreateSpecificCulture(Settings.Default.appculture);
 
             rm = new ResourceManager("ImagesConverter.Resources.strings", Assembly.GetExecutingAssembly());
