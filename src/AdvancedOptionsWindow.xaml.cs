@@ -7,7 +7,7 @@ using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
 using ImagesConverter.Properties;
-using IC = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 
 namespace ImagesConverter
 {
@@ -71,20 +71,20 @@ namespace ImagesConverter
 
         private void fontButton_Click(object sender, RoutedEventArgs e)
         {
-            using (IC.FontDialog dialog = new IC.FontDialog())
+            using (WinForms.FontDialog dialog = new WinForms.FontDialog())
             {
                 dialog.Font = watermarkTextFont;
-                if (dialog.ShowDialog() == IC.DialogResult.OK)
+                if (dialog.ShowDialog() == WinForms.DialogResult.OK)
                     SetWatermarkTextFont(dialog.Font);
             }
         }
 
         private void browseImageButton_Click(object sender, RoutedEventArgs e)
         {
-            using (IC.OpenFileDialog dialog = new IC.OpenFileDialog())
+            using (WinForms.OpenFileDialog dialog = new WinForms.OpenFileDialog())
             {
                 dialog.Filter = rm.GetString("openFileDialogFilter", culture);
-                if (dialog.ShowDialog() != IC.DialogResult.OK) return;
+                if (dialog.ShowDialog() != WinForms.DialogResult.OK) return;
 
                 try
                 {

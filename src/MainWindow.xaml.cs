@@ -16,7 +16,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
-using IC = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 using System.Xml;
 
 #pragma warning disable 1591
@@ -30,7 +30,7 @@ namespace ImagesConverter
         /// <summary>
         /// The icon shown in the notification area
         /// </summary>
-        private IC.NotifyIcon notifyIcon = new IC.NotifyIcon();
+        private WinForms.NotifyIcon notifyIcon = new WinForms.NotifyIcon();
         private ConversionSettings conversionSettings;
 
         private ObservableCollection<Photo> _imagesCollection;
@@ -225,7 +225,7 @@ namespace ImagesConverter
         /// </summary>
         private void AddImages()
         {
-            using (IC.OpenFileDialog dialog = new IC.OpenFileDialog())
+            using (WinForms.OpenFileDialog dialog = new WinForms.OpenFileDialog())
             {
                 dialog.Filter = rm.GetString("openFileDialogFilter", culture);
                 dialog.FilterIndex = 1;
@@ -997,13 +997,13 @@ namespace ImagesConverter
             // so toggling the option repeatedly attaches notifyIcon_Click more than once.
             notifyIcon.Click += new EventHandler(notifyIcon_Click);
 
-            IC.ContextMenu cm = new IC.ContextMenu();
+            WinForms.ContextMenu cm = new WinForms.ContextMenu();
 
-            IC.MenuItem add = new IC.MenuItem(rm.GetString("addButton", culture));
+            WinForms.MenuItem add = new WinForms.MenuItem(rm.GetString("addButton", culture));
             add.Click += new EventHandler(miOpen_Click);
             cm.MenuItems.Add(add);
 
-            IC.MenuItem close = new IC.MenuItem(rm.GetString("exitButton", culture));
+            WinForms.MenuItem close = new WinForms.MenuItem(rm.GetString("exitButton", culture));
             close.Click += new EventHandler(miClose_Click);
             cm.MenuItems.Add(close);
 

@@ -13,17 +13,17 @@ namespace ImagesConverter
 
         public SBrushList()
         {
-            Type _type = typeof(Brushes);
-            PropertyInfo[] _property = _type.GetProperties();
-            BrushConverter cb;
-            Brush cc;
-            foreach (var item in _property)
+            Type type = typeof(Brushes);
+            PropertyInfo[] properties = type.GetProperties();
+            BrushConverter converter;
+            Brush brush;
+            foreach (var item in properties)
             {
-                cb = new BrushConverter();
+                converter = new BrushConverter();
                 // The property name is parsed as a colour name, and ToString on the resulting
                 // brush gives its colour as "#AARRGGBB" text, which is stored as Hex.
-                cc = (Brush)cb.ConvertFromString(item.Name);
-                this.Add(new SBrush(item.Name, cc.ToString()));
+                brush = (Brush)converter.ConvertFromString(item.Name);
+                this.Add(new SBrush(item.Name, brush.ToString()));
 
 
             }
